@@ -6,7 +6,6 @@ using HWCommonTool.CommonUtil;
 using HWCommonTool.IniTool;
 using HWCommonTool.PathTool;
 using HWInstallProcess;
-using HWInstallProcess.api.req;
 using HWInstallProcess.api.rest;
 using WinForms=System.Windows.Forms;
 

@@ -2,7 +2,6 @@ using HWCommonTool.IniTool;
 using HWCommonTool.PathTool;
 using HWInstallProcess;
 using HWInstallProcess.api.rest;
-using HWInstallProcess.api.req;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;

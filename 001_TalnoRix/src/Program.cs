@@ -118,9 +118,9 @@ namespace TalnoRix
                 // No arguments means a normal install; "update" and "uninstall" are the other
                 // modes, anything unparseable becomes eOther.
                 InstallProcess.ExeType exeType = InstallProcess.GetExeMode(args, out iUpdateProductId, out curVersion, out maxVersionCanUse, out bSilent, out uninstallProductId, out hwServer, out userid);
-                // Update mode currently does nothing after parsing.
                 if (exeType == InstallProcess.ExeType.eUpdate)
                 {
+                    InstallProgram.RunUpdate(hwServer, iUpdateProductId, curVersion, maxVersionCanUse, bSilent, userid);
                 }
                 else if (exeType == InstallProcess.ExeType.eInstall)
                 {

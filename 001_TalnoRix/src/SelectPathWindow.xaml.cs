@@ -1,7 +1,6 @@
 using HWCommonTool.CommonUtil;
 using HWCommonTool.PathTool;
 using HWInstallProcess;
-using HWInstallProcess.api.req;
 using HWInstallProcess.api.rest;
 using System;
 using System.Collections.Generic;

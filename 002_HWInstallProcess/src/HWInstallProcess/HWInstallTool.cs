@@ -21,7 +21,6 @@ using Autodesk.RevitAddIns;
 using HWCommonTool.LogTool;
 using HWCommonTool.PathTool;
 using HWCommonTool.IniTool;
-using HWCommonTool.XMLTool;
 
 namespace HWInstallProcess
 {
@@ -131,13 +130,13 @@ namespace HWInstallProcess
 
             foreach (var fileInfo in fileInfos)
             {
-                string addinidCurrent = XMLUtility.GetAttributeValue(fileInfo.FullName, "AddInId");
+                string addinidCurrent = GetAddInAttributeValue(fileInfo.FullName, "AddInId");
                 if (addinidCurrent.ToLower() == addinId.ToLower())
                 {
                     ClientVersionInfo info = new ClientVersionInfo();
                     info._productId = productId;
                     info._addInId = addinId;
-                    info._entryDllPath = XMLUtility.GetAttributeValue(fileInfo.FullName, "Assembly");
+                    info._entryDllPath = GetAddInAttributeValue(fileInfo.FullName, "Assembly");
                     if (File.Exists(info._entryDllPath))
                     {
                         info._rootPath = GetRootPathFromEntryDllPath(info._entryDllPath);
