@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using HWInstallProcess;
 using Xunit;
 
@@ -24,6 +25,10 @@ namespace TalnoRix.Tests
 
                 HWInstallTool.DeleteDesktopShortCut(1);
                 Assert.False(File.Exists(linkPath));
+
+                // Windows Script Host's own shortcut answers early-bound calls at these vtable slots.
+                Assert.Equal(18, Marshal.GetComSlotForMethodInfo(typeof(IWshRuntimeLibrary.IWshShortcut).GetProperty("TargetPath").GetSetMethod()));
+                Assert.Equal(24, Marshal.GetComSlotForMethodInfo(typeof(IWshRuntimeLibrary.IWshShortcut).GetMethod("Save")));
             }
         }
     }

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using HWCommonTool.CommonUtil;
 using HWInstallProcess;
 using HWInstallProcess.api.rest;
@@ -123,6 +124,19 @@ namespace TalnoRix.Tests
                 Assert.True(File.Exists(Path.Combine(newVersion._installDestPath, "2019", "TransMasterEntry4E.dll")));
                 Assert.True(HWInstallTool.InstallNewVersion(dest, newVersion));
                 Assert.Equal(Path.Combine(dest, "建模大师（机电）V2.1_1"), newVersion._installDestPath);
+
+                // The package holds no .addin, so it can't be registered and the old version stays.
+                _folders.Make(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaRiaProgram");
+                string oldRoot = _folders.Make(_folders.MakeTemp(), "建模大师（客户端）V1.0");
+                HWInstallTool.InstallVersions(dest, new List<InstallVersionInfo>()
+                {
+                    new InstallVersionInfo(6)
+                    {
+                        _newVersion = new NewVersionInfo() { _productName = "建模大师（客户端）", _versionName = "2.1.0", _downloadZipLocalPath = newVersion._downloadZipLocalPath },
+                        _localVersions = new List<ClientVersionInfo>() { new ClientVersionInfo() { _productId = 6, _addInId = HWInstallTool.ValidProductInfo[6].Item2, _rootPath = oldRoot } },
+                    },
+                });
+                Assert.True(Directory.Exists(oldRoot));
             }
             finally
             {
@@ -131,7 +145,7 @@ namespace TalnoRix.Tests
         }
 
         [Fact]
-        public void NoUsableReleaseOrUnknownFileKeyIsRefused()
+        public async Task NoUsableReleaseOrUnknownFileKeyIsRefused()
         {
             NewVersionInfo none = new NewVersionInfo() { _versionName = "1.0.0" };
             Assert.False(HWInstallNetService.ApplyForNewVersionFromServer(5, "", "", none));
@@ -149,6 +163,9 @@ namespace TalnoRix.Tests
             InstallVersionInfo kept = Assert.Single(allInstallInfos);
             Assert.Equal(3, kept._iProductId);
             Assert.Equal(_prefix + "download/3/2.0.0.zip", kept._newVersion._applyVersionUrl);
+
+            kept._newVersion._applyVersionUrl = _prefix + "download/3/9.9.9.zip";
+            await Assert.ThrowsAsync<WebException>(() => HWInstallNetService.DownloadFiles(allInstallInfos, (infos, downloadSize, totalSize, speed, remainTime) => { }));
         }
 
         [Fact]

@@ -45,9 +45,8 @@ namespace TalnoRix
             var checkNewVersionFinish = await this.ApplyNewVersion();
             if (checkNewVersionFinish)
             {
-                // Versions are compared as lower-cased strings, not numerically, so "1.10" sorts
-                // before "1.9".
-                if (this._curVersion.ToLower().CompareTo(this._newVersion._versionName.ToLower()) >= 0)
+                // Versions are compared part by part as numbers, so "1.10" is newer than "1.9".
+                if (HWInstallTool.CompareVersion(this._curVersion, this._newVersion._versionName) >= 0)
                 {
                     _bHasNewVersion = false;
                     checkBtn.Visibility = Visibility.Visible;
@@ -96,7 +95,7 @@ namespace TalnoRix
                 return;
             }
 
-            if (this._curVersion.ToLower().CompareTo(this._newVersion._versionName.ToLower()) >= 0)
+            if (HWInstallTool.CompareVersion(this._curVersion, this._newVersion._versionName) >= 0)
             {
                 _bHasNewVersion = false;
 

@@ -69,9 +69,9 @@ namespace TalnoRix
                         if (info._iProductId != InstallProgram._mainInstallProductId)
                         {
                             bool bFileError = false;
-                            // Starts empty so any local version string compares greater; with no
-                            // local versions, maxVersion stays empty and the product is kept
-                            // unless its new version name is also empty.
+                            // Starts empty, which counts as 0, so any local version compares
+                            // greater; with no local versions, maxVersion stays empty and the
+                            // product is kept unless its new version is also 0.
                             string maxVersion = "";
                             foreach (ClientVersionInfo cInfo in info._localVersions)
                             {
@@ -81,8 +81,9 @@ namespace TalnoRix
                                     break;
                                 }
 
-                                // Plain string comparison, so version ordering is lexical.
-                                if (string.Compare(cInfo._version, maxVersion) > 0)
+                                // Versions are compared part by part as numbers, so 2.10.0 is
+                                // newer than 2.9.0.
+                                if (HWInstallTool.CompareVersion(cInfo._version, maxVersion) > 0)
                                 {
                                     maxVersion = cInfo._version;
                                 }
@@ -90,7 +91,7 @@ namespace TalnoRix
 
                             if (!bFileError)
                             {
-                                if (string.Compare(info._newVersion._versionName, maxVersion) <= 0)
+                                if (HWInstallTool.CompareVersion(info._newVersion._versionName, maxVersion) <= 0)
                                 {
                                     checkFalseId.Add(info._iProductId);
                                 }
@@ -150,7 +151,15 @@ namespace TalnoRix
                     return;
                 }
 
-                HWInstallNetService.DownloadFiles(InstallProgram._allInstallInfos, this.DownloadProgress);
+                try
+                {
+                    await HWInstallNetService.DownloadFiles(InstallProgram._allInstallInfos, this.DownloadProgress);
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("下载失败");
+                    this.Close();
+                }
             }
         }
 
@@ -206,8 +215,8 @@ namespace TalnoRix
 
         private void x_Click(object sender, RoutedEventArgs e)
         {
+            // Setting DialogResult closes the dialog, so the confirmation is asked once.
             DialogResult = false;
-            Close();
         }
 
         private void UIElement_OnMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

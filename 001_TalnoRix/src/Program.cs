@@ -93,8 +93,8 @@ namespace TalnoRix
         [STAThread]
         public static void Main(string[] args)
         {
-            // Any exception escaping the modes is swallowed, so the process exits without a
-            // message.
+            // Any exception escaping the modes is written to the exception log before the
+            // process exits.
             try
             {
                 // Clearing the default proxy makes all web requests from this process go direct.
@@ -139,8 +139,9 @@ namespace TalnoRix
                     MessageBox.Show("启动参数出错！");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogTool.WriteExceptionLog(ex.Message);
             }
         }
     }

@@ -60,7 +60,7 @@ namespace TalnoRix
       if (bSuccess)
       {
         InitProducts();
-        fastBtn.IsEnabled = true;
+        fastBtn.IsEnabled = agreeCheckBox.IsChecked ?? false;
         busyBox.Visibility = Visibility.Hidden;
       }
     }
@@ -335,12 +335,12 @@ namespace TalnoRix
     }
 
     /// <summary>
-    /// Installing is allowed only while the agreement box is ticked.
+    /// Installing is allowed only while the agreement box is ticked and the versions have arrived.
     /// </summary>
     private void checkClick(object sender, RoutedEventArgs e)
     {
       CheckBox cb = sender as CheckBox;
-      if(cb.IsChecked??false)
+      if((cb.IsChecked??false) && busyBox.Visibility == Visibility.Hidden)
       {
         fastBtn.IsEnabled = true;
       }

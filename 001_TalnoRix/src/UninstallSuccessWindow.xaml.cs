@@ -58,7 +58,7 @@ namespace TalnoRix
         {
             try
             {
-                System.Diagnostics.Process.Start("http://www.vendor.example/static/fmdsJd.html");
+                System.Diagnostics.Process.Start("http://www.vendor.example/static/fmdsSg.html");
             }
             catch (Exception ex)
             {
@@ -70,7 +70,7 @@ namespace TalnoRix
         {
             try
             {
-                System.Diagnostics.Process.Start("http://www.vendor.example/static/fmdsJd.html");
+                System.Diagnostics.Process.Start("http://www.vendor.example/static/fmdsPc.html");
             }
             catch (Exception ex)
             {

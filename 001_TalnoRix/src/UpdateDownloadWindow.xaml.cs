@@ -23,10 +23,18 @@ namespace TalnoRix
         /// <summary>
         /// 窗口加载完成后开始下载文件
         /// </summary>
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
             //进入此窗口前已经解析生成过此列表
-            HWInstallNetService.DownloadFiles(InstallProgram._allInstallInfos, DownloadProgress);
+            try
+            {
+                await HWInstallNetService.DownloadFiles(InstallProgram._allInstallInfos, DownloadProgress);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("下载失败");
+                this.Close();
+            }
         }
 
         /// <summary>
@@ -70,8 +78,8 @@ namespace TalnoRix
 
         private void cancelBtn_Click(object sender, RoutedEventArgs e)
         {
+            // Setting DialogResult closes the dialog; declining the confirmation keeps it open.
             this.DialogResult = false;
-            this.Close();
         }
 
         /// <summary>

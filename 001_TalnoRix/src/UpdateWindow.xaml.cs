@@ -21,8 +21,8 @@ namespace TalnoRix
             string content = "<head><meta http-equiv=\"Content-Type\" content=\"text/html;charset=utf-8\"></head>";
             content += TalnoRix.InstallProgram._allInstallInfos.ElementAt(0)._newVersion._applyContent;
 
-            byte[] encodedBytes = System.Text.Encoding.Default.GetBytes(content);
-            string decodedString = System.Text.Encoding.Default.GetString(encodedBytes);
+            byte[] encodedBytes = System.Text.Encoding.UTF8.GetBytes(content);
+            string decodedString = System.Text.Encoding.UTF8.GetString(encodedBytes);
 
             updateContent.NavigateToString(decodedString);
         }
@@ -37,9 +37,9 @@ namespace TalnoRix
             string currVersion = TalnoRix.InstallProgram._allInstallInfos.ElementAt(0)._newVersion._versionName;
             if (_maxVersionCanUse != "" && currVersion != "")
             {
-                // This is a string comparison, not a numeric one. When the new version sorts after
+                // Versions are compared part by part as numbers. When the new version is newer than
                 // the limit, CannotUpdate is shown and this window stays open.
-                if (_maxVersionCanUse.CompareTo(currVersion) < 0)
+                if (HWInstallTool.CompareVersion(_maxVersionCanUse, currVersion) < 0)
                 {
                     CannotUpdate cannotUpdate = new CannotUpdate();
                     cannotUpdate.ShowDialog();

@@ -1,6 +1,8 @@
 // Stand-in for WshShell, Windows Script Host's COM class, which can't be had here. CreateShortcut
 // returns a shortcut of its own; Save writes the link file as "Name=value" lines in UTF-8 rather
-// than a Windows .lnk.
+// than a Windows .lnk. Description and Hotkey are kept but not written, and RelativePath and Load,
+// which the installer never calls, are not supported.
+using System;
 using System.IO;
 using System.Text;
 
@@ -27,11 +29,28 @@ namespace IWshRuntimeLibrary
             WorkingDirectory = "";
         }
 
+        public string FullName
+        {
+            get { return Path.GetFullPath(_linkPath); }
+        }
+
         public string Arguments { get; set; }
+        public string Description { get; set; }
+        public string Hotkey { get; set; }
         public string IconLocation { get; set; }
         public string TargetPath { get; set; }
         public int WindowStyle { get; set; }
         public string WorkingDirectory { get; set; }
+
+        public string RelativePath
+        {
+            set { throw new NotSupportedException(); }
+        }
+
+        public void Load(string pathLink)
+        {
+            throw new NotSupportedException();
+        }
 
         public void Save()
         {

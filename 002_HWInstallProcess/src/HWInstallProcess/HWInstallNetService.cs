@@ -6,6 +6,7 @@ using HWInstallProcess.api.rest;
 using HWHTTPClient.bean;
 using HWHTTPClient;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace HWInstallProcess
 {
@@ -135,10 +136,10 @@ namespace HWInstallProcess
         }
 
         /// <summary>
-        /// async void: callers cannot await completion or catch errors, and only
-        /// OperationCanceledException is handled inside.
+        /// The task ends when every file is downloaded; a network or IO error fails it, so callers
+        /// await it to catch errors. Only OperationCanceledException is handled inside.
         /// </summary>
-        public static async void DownloadFiles(List<InstallVersionInfo> allInstallInfos, Action<List<InstallVersionInfo>, long, long, string, string> action)
+        public static async Task DownloadFiles(List<InstallVersionInfo> allInstallInfos, Action<List<InstallVersionInfo>, long, long, string, string> action)
         {
             // The total covers every listed file, including any skipped below, so reported
             // progress can stop short of allSize.

@@ -180,21 +180,6 @@ namespace HWInstallProcess
                         targetPath = Path.Combine(programDataDic, "GaltaRiaProgram");
                     }
 
-                    try
-                    {
-                        if (!fromBuildingMaster || installInfoCur._iProductId != 6)
-                        {
-                            if (bDeleteOldVersion)
-                            {
-                                AttemptDeleteOld(installInfoCur._localVersions);
-                            }
-                        }
-                    }
-                    catch (System.Exception e)
-                    {
-                        HwLogTool.WriteExceptionLog(e.Message);
-                    }
-
                     //安装新的版本
                     try
                     {
@@ -233,6 +218,22 @@ namespace HWInstallProcess
                     {
                         HwLogTool.WriteExceptionLog(e.Message);
                         continue;
+                    }
+
+                    //新版本已注册后才删除旧版本目录，安装失败时旧版本仍在
+                    try
+                    {
+                        if (!fromBuildingMaster || installInfoCur._iProductId != 6)
+                        {
+                            if (bDeleteOldVersion)
+                            {
+                                AttemptDeleteOld(installInfoCur._localVersions);
+                            }
+                        }
+                    }
+                    catch (System.Exception e)
+                    {
+                        HwLogTool.WriteExceptionLog(e.Message);
                     }
 
                     //生成删除任务
@@ -289,7 +290,7 @@ namespace HWInstallProcess
                 {
                 }
             }
-            return true;
+            return iRetSuccCount > 0;
         }
 
         private static string strCurrentYear = "2019";
@@ -554,6 +555,10 @@ namespace HWInstallProcess
                             }
                         }
                     }
+                    else
+                    {
+                        key.Close();
+                    }
                 }
             }
             catch (System.Exception)
@@ -588,6 +593,10 @@ namespace HWInstallProcess
                             }
                         }
                     }
+                    else
+                    {
+                        key.Close();
+                    }
                 }
             }
             catch (System.Exception)
@@ -620,6 +629,10 @@ namespace HWInstallProcess
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        key.Close();
                     }
                 }
             }
@@ -706,7 +719,7 @@ namespace HWInstallProcess
                 {
                     string fileName = Path.GetFileName(Filename);
                     string nameTo = Path.Combine(toDir, fileName);
-                    File.Copy(Filename, nameTo);
+                    File.Copy(Filename, nameTo, true);
                 }
                 string[] subDirectories = Directory.GetDirectories(fromDir);
                 foreach (string subdirc in subDirectories)
@@ -732,6 +745,31 @@ namespace HWInstallProcess
             {
                 return "";
             }
+        }
+
+        //按数字逐段比较版本号，如2.10.0比2.9.0新；缺少的段或不是数字的段按0计
+        public static int CompareVersion(string strVersion1, string strVersion2)
+        {
+            string[] versionNumbers1 = strVersion1.Split(new char[] { '.' });
+            string[] versionNumbers2 = strVersion2.Split(new char[] { '.' });
+            for (int i = 0; i < Math.Max(versionNumbers1.Length, versionNumbers2.Length); i++)
+            {
+                long iNumber1 = 0;
+                long iNumber2 = 0;
+                if (i < versionNumbers1.Length)
+                {
+                    long.TryParse(versionNumbers1[i], out iNumber1);
+                }
+                if (i < versionNumbers2.Length)
+                {
+                    long.TryParse(versionNumbers2[i], out iNumber2);
+                }
+                if (iNumber1 != iNumber2)
+                {
+                    return iNumber1.CompareTo(iNumber2);
+                }
+            }
+            return 0;
         }
 
         //删除addin文件
@@ -1095,9 +1133,9 @@ namespace HWInstallProcess
                 var security = dirInfo.GetAccessControl(AccessControlSections.All);
 
                 //InheritanceFlags.ContainerInherit|InheritanceFlags.ObjectInherit
-                //表示继承子目录及子文件夹的所有权限
+                //表示子目录及文件都继承此权限；普通用户只能读取和运行，不能改写其中的程序
                 InheritanceFlags inherits = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;
-                FileSystemAccessRule computerRules = new FileSystemAccessRule("Users", FileSystemRights.FullControl, inherits, PropagationFlags.None, AccessControlType.Allow);
+                FileSystemAccessRule computerRules = new FileSystemAccessRule("Users", FileSystemRights.ReadAndExecute, inherits, PropagationFlags.None, AccessControlType.Allow);
                 bool modified = false;
                 security.ModifyAccessRule(AccessControlModification.Add, computerRules, out modified);
                 dirInfo.SetAccessControl(security);
