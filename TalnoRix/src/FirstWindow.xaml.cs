@@ -61,9 +61,8 @@ namespace TalnoRix
             {
                 Process.Start("http://www.buildtools.example/relevant/user_agreement");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var text = ex.Message;
             }
         }
         /// <summary>

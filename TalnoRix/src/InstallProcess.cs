@@ -74,8 +74,7 @@ namespace TalnoRix
                 }
                 catch (Exception ex)
                 {
-                    string aa = ex.Message;
-                    LogTool.WriteExceptionLog("update error: updateProductId" + aa);
+                    LogTool.WriteExceptionLog("update error: updateProductId" + ex.Message);
                     return ExeType.eOther;
                 }
                 if (!HWInstallTool.ValidProductInfo.ContainsKey(updateProductId))

@@ -183,9 +183,8 @@ namespace TalnoRix
             {
                 Process.Start("http://bbs.buildtools.example/forum.php?mod=viewthread&tid=262&fromuid=11");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var text = ex.Message;
             }
         }
 
@@ -195,9 +194,8 @@ namespace TalnoRix
             {
                 Process.Start("http://bbs.buildtools.example/forum.php?mod=viewthread&tid=151&fromuid=11");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var text = ex.Message;
             }
         }
 
@@ -207,9 +205,8 @@ namespace TalnoRix
             {
                 Process.Start("http://www.buildtools.example");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var text = ex.Message;
             }
         }
         private void x_Click(object sender, RoutedEventArgs e)

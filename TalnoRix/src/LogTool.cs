@@ -42,9 +42,8 @@ namespace TalnoRix
                     _writer.Close();
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                e.Message.ToString();
             }
         }
     }

@@ -161,9 +161,8 @@ namespace TalnoRix
         // If Tag is missing or not a number, the id stays 0 and that 0 is tracked instead.
         iProductId = int.Parse((string)cb.Tag);
       }
-      catch (Exception uex)
+      catch (Exception)
       {
-        uex.Message.ToString();
       }
       
       // The list never holds duplicates, so the removal in RunInstall runs at most once per id.
@@ -191,9 +190,8 @@ namespace TalnoRix
       {
         iProductId = int.Parse((string)cb.Tag);
       }
-      catch (Exception uex)
+      catch (Exception)
       {
-        uex.Message.ToString();
       }
 
       if (cb.IsChecked ?? false)
@@ -220,9 +218,8 @@ namespace TalnoRix
       {
         iProductId = int.Parse((string)cb.Tag);
       }
-      catch (Exception uex)
+      catch (Exception)
       {
-        uex.Message.ToString();
       }
 
       if (cb.IsChecked ?? false)
@@ -249,9 +246,8 @@ namespace TalnoRix
       {
         iProductId = int.Parse((string)cb.Tag);
       }
-      catch (Exception uex)
+      catch (Exception)
       {
-        uex.Message.ToString();
       }
 
       if (cb.IsChecked ?? false)
@@ -328,9 +324,8 @@ namespace TalnoRix
       {
         System.Diagnostics.Process.Start("http://www.lanvimex.com/relevant/user_agreement");
       }
-      catch(Exception uex)
+      catch (Exception)
       {
-        uex.Message.ToString();
       }
     }
 

@@ -24,9 +24,8 @@ namespace TalnoRix
             {
                 System.Diagnostics.Process.Start("http://www.vendor.example/static/zkds.html");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
             }
         }
 
@@ -36,9 +35,8 @@ namespace TalnoRix
             {
                 System.Diagnostics.Process.Start("http://www.vendor.example/static/fmds.html");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
             }
         }
 
@@ -48,9 +46,8 @@ namespace TalnoRix
             {
                 System.Diagnostics.Process.Start("http://www.vendor.example/static/fmdsJd.html");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
             }
         }
 
@@ -60,9 +57,8 @@ namespace TalnoRix
             {
                 System.Diagnostics.Process.Start("http://www.vendor.example/static/fmdsSg.html");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
             }
         }
 
@@ -72,9 +68,8 @@ namespace TalnoRix
             {
                 System.Diagnostics.Process.Start("http://www.vendor.example/static/fmdsPc.html");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
             }
         }
 

@@ -159,9 +159,8 @@ namespace TalnoRix
                             Directory.Delete(strpath, true);
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        string s = ex.Message;
                     }
                 }
             }
@@ -174,9 +173,8 @@ namespace TalnoRix
                 {
                     HWInstallTool.DeleteOldAddin(strAddinPath);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string s = ex.Message;
                 }
             }
 
@@ -185,18 +183,16 @@ namespace TalnoRix
             {
                 HWInstallTool.DeleteProgramMenu(iProductId);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
             }
 
             try
             {
                 HWInstallTool.DeleteDesktopShortCut(iProductId);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
             }
         }
 

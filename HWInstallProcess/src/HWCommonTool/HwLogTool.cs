@@ -16,9 +16,8 @@ namespace HWCommonTool.LogTool
                 string sNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff");
                 File.AppendAllText(Path.Combine(rootPath, "ExceptionLog.log"), String.Format("[{0}] {1}", sNow, message) + Environment.NewLine);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                e.Message.ToString();
             }
         }
     }

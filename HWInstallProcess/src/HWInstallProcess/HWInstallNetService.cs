@@ -37,9 +37,8 @@ namespace HWInstallProcess
                 // whatever the machine is.
                 versionInfo = softPublishVersionRestProxy.GetSoftPublishVersion(iProductId, requestVersion, "64", loginUserId);
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string msg = exp.Message;
                 return false;
             }
 
@@ -72,17 +71,17 @@ namespace HWInstallProcess
                 // written on the caller's object.
                 newVersion._minRevitVersion = int.Parse(versionInfo.lowestRevitVersion2Support);
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string msg = exp.Message; return false;
+                return false;
             }
             try
             {
                 newVersion._maxRevitVersion = int.Parse(versionInfo.highestRevitVersion2Support);
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string msg = exp.Message; return false;
+                return false;
             }
 
             newVersion._applyFileKey = versionInfo.fileKey;      // 软件发布文件标识
@@ -127,9 +126,8 @@ namespace HWInstallProcess
                 //表示网路访问出现异常
                 if (!success || newVersion._applyVersionUrl == "") { return false; }
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string msg = exp.Message;
                 return false;
             }
             return true;

@@ -794,9 +794,8 @@ namespace HWInstallProcess
                         {
                             File.Delete(fileInfo.FullName);
                         }
-                        catch (System.Exception e)
+                        catch (System.Exception)
                         {
-                            string strMsg = e.Message;
                             MessageBox.Show("请以管理员身份，手动删除文件：\r\n" + fileInfo.FullName);
                         }
                     }
@@ -1054,9 +1053,8 @@ namespace HWInstallProcess
             {
                 doc.Load(fileFullName);
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
-                var strMsg = e.Message;
                 return "";
             }
             var temp = doc.SelectSingleNode("//" + attrName);
@@ -1080,9 +1078,8 @@ namespace HWInstallProcess
             {
                 doc.Load(fileFullName);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var strMsg = e.Message;
                 return false;
             }
 

@@ -19,9 +19,8 @@ namespace TalnoRix.Update
             {
                 Process.Start("http://www.vendor.example/static/buy.html");
             }
-            catch (System.Exception err)
+            catch (System.Exception)
             {
-                var errMsg = err.Message;
             }
 
             this.Close();
