@@ -190,12 +190,9 @@ namespace TalnoRix
             HWInstallTool.CheckLocalOldVersion_ByAddinFile(iProductId, oldVersions);
             if (InstallProgram._bOfflineInstall)
             {
-                bool bOffline = ApplyForNewVersionFromLocal(iProductId, newVersion);
-                return bOffline;
+                return ApplyForNewVersionFromLocal(iProductId, newVersion);
             }
-            bool ret = HWInstallNetService.ApplyForNewVersionFromServer(iProductId, requestVersion, InstallProgram._loginUserId, newVersion);
-
-            return ret;
+            return HWInstallNetService.ApplyForNewVersionFromServer(iProductId, requestVersion, InstallProgram._loginUserId, newVersion);
         }
 
         /// <summary>

@@ -33,8 +33,6 @@ namespace TalnoRix
         /// </summary>
         static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
-            String key = new AssemblyName(args.Name).FullName;
-
             if (args.Name.Contains("HWHTTPClient4CM"))
             {
                 return LoadAssemblyFromResource("HWHTTPClient4CM.dll");
@@ -99,11 +97,10 @@ namespace TalnoRix
             {
                 // Clearing the default proxy makes all web requests from this process go direct.
                 WebRequest.DefaultWebProxy = null;
-                bool _64bitos = Environment.Is64BitOperatingSystem;
 
                 // Only 64-bit systems are supported; the installer exits before parsing any
                 // arguments.
-                if (!_64bitos)
+                if (!Environment.Is64BitOperatingSystem)
                 {
                     MessageBox.Show("本安装包只支持64位操作系统!", "提示");
                     return;

@@ -21,10 +21,7 @@ namespace TalnoRix
             string content = "<head><meta http-equiv=\"Content-Type\" content=\"text/html;charset=utf-8\"></head>";
             content += TalnoRix.InstallProgram._allInstallInfos.ElementAt(0)._newVersion._applyContent;
 
-            byte[] encodedBytes = System.Text.Encoding.UTF8.GetBytes(content);
-            string decodedString = System.Text.Encoding.UTF8.GetString(encodedBytes);
-
-            updateContent.NavigateToString(decodedString);
+            updateContent.NavigateToString(content);
         }
 
         /// <summary>

@@ -56,8 +56,7 @@ namespace HWInstallProcess.api.rest
             Placeholder p2 = new Placeholder() { name = "version2Get", value = version2Get };
             Placeholder p3 = new Placeholder() { name = "winPlatform2Get", value = winPlatform2Get};
             Placeholder p4 = new Placeholder() { name = "userId", value = userId };
-            SoftPublishVersionInfo result = HWRestClient.getInstance().ExecuteGet4Json<SoftPublishVersionInfo>(_serverDomainName, action, p1, p2, p3, p4);
-            return result;
+            return HWRestClient.getInstance().ExecuteGet4Json<SoftPublishVersionInfo>(_serverDomainName, action, p1, p2, p3, p4);
         }
 
         /// <summary>
@@ -91,7 +90,7 @@ namespace HWInstallProcess.api.rest
             Placeholder p1 = new Placeholder() { name = "productId", value = "" + productId };
             Placeholder p2 = new Placeholder() { name = "version2Install", value = version2Install };
             Placeholder p3 = new Placeholder() { name = "hardwareCode", value = hardwareCode};
-            Result4ReturnString result = HWRestClient.getInstance().ExecuteGet4Json<Result4ReturnString>(_serverDomainName, action, p1, p2, p3);
+            HWRestClient.getInstance().ExecuteGet4Json<Result4ReturnString>(_serverDomainName, action, p1, p2, p3);
         }
 
         /// <summary>
@@ -105,7 +104,7 @@ namespace HWInstallProcess.api.rest
             Placeholder p2 = new Placeholder() { name = "userId", value = userId };
             Placeholder p3 = new Placeholder() { name = "version2Update", value = version2Update };
             Placeholder p4 = new Placeholder() { name = "hardwareCode", value = hardwareCode };
-            Result4ReturnString result = HWRestClient.getInstance().ExecuteGet4Json<Result4ReturnString>(_serverDomainName, action, p1, p2, p3, p4);
+            HWRestClient.getInstance().ExecuteGet4Json<Result4ReturnString>(_serverDomainName, action, p1, p2, p3, p4);
         }
     }
 }
