@@ -96,18 +96,18 @@ namespace HWInstallProcess
         /// </summary>
         public static bool ApplyDownloadUrl(List<InstallVersionInfo> allInstallInfos)
         {
-            List<int> failProids = new List<int>();
+            List<int> failProductIds = new List<int>();
             foreach (var install in allInstallInfos)
             {
                 bool success = ApplyDownloadUrl(install._newVersion);
                 if (!success)
                 {
-                    failProids.Add(install._iProductId);
+                    failProductIds.Add(install._iProductId);
                 }
             }
             // Removal happens after the loop, because removing from a List while enumerating it
             // with foreach throws.
-            foreach (var key in failProids)
+            foreach (var key in failProductIds)
             {
                 // RemoveAll drops every entry with that product id, including duplicates whose own
                 // link request succeeded.
@@ -182,7 +182,7 @@ namespace HWInstallProcess
 
 
                 CancellationTokenSource cancellation = new CancellationTokenSource();
-                Action<FileDownResult> a = (fileDownResult) =>
+                Action<FileDownResult> onProgress = (fileDownResult) =>
                 {
                     //表示每个文件下载完成了.
                     long current = 0;
@@ -205,7 +205,7 @@ namespace HWInstallProcess
                 };
                 // Progress<T> posts the callback to the synchronization context captured here, so
                 // on the UI thread the action can touch controls.
-                IProgress<FileDownResult> progress = new Progress<FileDownResult>(a);
+                IProgress<FileDownResult> progress = new Progress<FileDownResult>(onProgress);
                 try { 
                     // Files download one after another; each await finishes before the next file
                     // starts.

@@ -715,11 +715,11 @@ namespace HWInstallProcess
                 }
 
                 string[] filenames = Directory.GetFiles(fromDir);
-                foreach (string Filename in filenames)
+                foreach (string filePath in filenames)
                 {
-                    string fileName = Path.GetFileName(Filename);
+                    string fileName = Path.GetFileName(filePath);
                     string nameTo = Path.Combine(toDir, fileName);
-                    File.Copy(Filename, nameTo, true);
+                    File.Copy(filePath, nameTo, true);
                 }
                 string[] subDirectories = Directory.GetDirectories(fromDir);
                 foreach (string subdirc in subDirectories)
