@@ -205,8 +205,8 @@ namespace TalnoRix
         {
             if (this.DialogResult == false || DialogResult == null)
             {
-                MessageBoxResult mgsResult = MessageBox.Show("正在下载，确定要关闭？", "提示", MessageBoxButton.OKCancel);
-                if (mgsResult != MessageBoxResult.OK)
+                MessageBoxResult msgResult = MessageBox.Show("正在下载，确定要关闭？", "提示", MessageBoxButton.OKCancel);
+                if (msgResult != MessageBoxResult.OK)
                 {
                     e.Cancel = true;
                 }

@@ -235,21 +235,21 @@ namespace TalnoRix
             string systemTempPath = "";
             if (iProductId == 2)
             {
-                Stream appkz = Assembly.GetExecutingAssembly().GetManifestResourceStream("TalnoRix.resource.BuildMaster(AEC).zip");
+                Stream aecZip = Assembly.GetExecutingAssembly().GetManifestResourceStream("TalnoRix.resource.BuildMaster(AEC).zip");
                 newVersion._versionName = "3.0.0";
-                systemTempPath = ExtractZipStreamToTemp(appkz, "BuildMaster(AEC)");
+                systemTempPath = ExtractZipStreamToTemp(aecZip, "BuildMaster(AEC)");
             }
             else if (iProductId == 3)
             {
-                Stream appjd = Assembly.GetExecutingAssembly().GetManifestResourceStream("TalnoRix.resource.BuildMaster(MEP).zip");
+                Stream mepZip = Assembly.GetExecutingAssembly().GetManifestResourceStream("TalnoRix.resource.BuildMaster(MEP).zip");
                 newVersion._versionName = "2.0.0";
-                systemTempPath = ExtractZipStreamToTemp(appjd, "BuildMaster(MEP)");
+                systemTempPath = ExtractZipStreamToTemp(mepZip, "BuildMaster(MEP)");
             }
             else if (iProductId == 5)
             {
-                Stream apptj = Assembly.GetExecutingAssembly().GetManifestResourceStream("TalnoRix.resource.BuildMaster(CST).zip");
+                Stream cstZip = Assembly.GetExecutingAssembly().GetManifestResourceStream("TalnoRix.resource.BuildMaster(CST).zip");
                 newVersion._versionName = "1.0.0";
-                systemTempPath = ExtractZipStreamToTemp(apptj, "BuildMaster(CST)");
+                systemTempPath = ExtractZipStreamToTemp(cstZip, "BuildMaster(CST)");
             }
             // Fields that only apply to a server download are blanked; the supported Revit range
             // is fixed at 2014 to 2018 for bundled packages.

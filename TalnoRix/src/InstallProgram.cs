@@ -45,15 +45,15 @@ namespace TalnoRix
         // is open.
         if(_bUserDefineInstall)
         {
-          SelectPathWindow GetInstallPath = new SelectPathWindow();
-          if(!(GetInstallPath.ShowDialog() ?? false))
+          SelectPathWindow selectPathWindow = new SelectPathWindow();
+          if(!(selectPathWindow.ShowDialog() ?? false))
           {
             return;
           }
 
           // Products the user unticked are dropped from the shared list, so the download and the
           // install reports skip them.
-          foreach(int iCheckFalseId in GetInstallPath._checkFalseProductIds)
+          foreach(int iCheckFalseId in selectPathWindow._checkFalseProductIds)
           {
             _allInstallInfos.RemoveAll(p => p._iProductId == iCheckFalseId);
           }
@@ -108,17 +108,17 @@ namespace TalnoRix
         {
           HWInstallProcess.api.rest.SoftPublishVersionRestProxy._serverDomainName = hwServer;
         }
-        CheckNewVersionWindow checkBoxWindow = new CheckNewVersionWindow(updateProductId, curVersion);
+        CheckNewVersionWindow checkNewVersionWindow = new CheckNewVersionWindow(updateProductId, curVersion);
         if (1 == bSilent)
         {
-          checkBoxWindow.CheckNewVersion_Silent();
+          checkNewVersionWindow.CheckNewVersion_Silent();
         }
         else
         {
-          checkBoxWindow.ShowDialog();
+          checkNewVersionWindow.ShowDialog();
         }
         
-        if (!checkBoxWindow._bHasNewVersion)
+        if (!checkNewVersionWindow._bHasNewVersion)
         {
           return;
         }
@@ -126,7 +126,7 @@ namespace TalnoRix
         List<ClientVersionInfo> allLocals = new List<ClientVersionInfo>();
         // Only the first local copy whose version equals curVersion and whose folder still exists
         // is taken.
-        foreach (ClientVersionInfo c in checkBoxWindow._allOldVersions)
+        foreach (ClientVersionInfo c in checkNewVersionWindow._allOldVersions)
         {
           if (c._version == curVersion && Directory.Exists(c._rootPath))
           {
@@ -134,7 +134,7 @@ namespace TalnoRix
             break;
           }
         }
-        checkBoxWindow._allOldVersions.Clear();
+        checkNewVersionWindow._allOldVersions.Clear();
         // A count other than one here can only be zero, meaning no matching installed copy was
         // found.
         if (allLocals.Count != 1)
@@ -154,17 +154,17 @@ namespace TalnoRix
         }
 
         InstallVersionInfo installInfo = new InstallVersionInfo(updateProductId);
-        installInfo._newVersion = checkBoxWindow._newVersion;
+        installInfo._newVersion = checkNewVersionWindow._newVersion;
         installInfo._localVersions = allLocals;
         _allInstallInfos.Add(installInfo);
 
         // Product 6 is prepared alongside every update. RunUnInstall also treats 6 specially.
-        int installProjectId = 6;
+        int installProductId = 6;
 
         #region 安装cm
         List<ClientVersionInfo> localInstallClientVersions = new List<ClientVersionInfo>();
         NewVersionInfo newestVersionInfo = new NewVersionInfo();
-        if (InstallProcess.PreparInstallInfo(installProjectId, "", localInstallClientVersions, newestVersionInfo, false))
+        if (InstallProcess.PreparInstallInfo(installProductId, "", localInstallClientVersions, newestVersionInfo, false))
         {
           bool bRemoveReqVersion = false;
           // Product 6 is skipped only when there is exactly one local copy, it is already the
@@ -180,7 +180,7 @@ namespace TalnoRix
 
           if (!bRemoveReqVersion)
           {
-            InstallVersionInfo installInfoOne = new InstallVersionInfo(installProjectId);
+            InstallVersionInfo installInfoOne = new InstallVersionInfo(installProductId);
             installInfoOne._newVersion = newestVersionInfo;
             installInfoOne._localVersions = localInstallClientVersions;
             _allInstallInfos.Add(installInfoOne);

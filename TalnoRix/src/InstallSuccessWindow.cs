@@ -67,11 +67,11 @@ namespace TalnoRix
         {
             List<ClientVersionInfo> oldVersionInfos = new List<ClientVersionInfo>();
             HWInstallTool.CheckLocalOldVersion_ByAddinFile(6, oldVersionInfos);
-            foreach (ClientVersionInfo Cvi1 in oldVersionInfos)
+            foreach (ClientVersionInfo oldVersionInfo in oldVersionInfos)
             {
-                if(!string.IsNullOrEmpty(Cvi1._rootPath))
+                if(!string.IsNullOrEmpty(oldVersionInfo._rootPath))
                 {
-                    string exePath = System.IO.Path.Combine(Cvi1._rootPath, "HWBuildingMaster.exe");
+                    string exePath = System.IO.Path.Combine(oldVersionInfo._rootPath, "HWBuildingMaster.exe");
                     if (File.Exists(exePath))
                     {
                         return exePath;
@@ -88,17 +88,17 @@ namespace TalnoRix
         string GetRevitProductName(string productName)
         {
             string[] pNames = productName.Split('-');
-            string Name = "";
+            string name = "";
             if(pNames.Length >= 1)
             {
-                Name = pNames[0];
+                name = pNames[0];
             }
             else
             {
-                Name = productName;
+                name = productName;
             }
-            Name = Name.TrimEnd();
-            return Name;
+            name = name.TrimEnd();
+            return name;
         }
 
         /// <summary>

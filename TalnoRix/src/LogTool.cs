@@ -35,11 +35,11 @@ namespace TalnoRix
 
                     // The file is opened in append mode, and each entry is followed by a blank
                     // line, for example "[2024-01-02 03:04:05 678] message".
-                    var _writer = new StreamWriter(Path.Combine(_rootPath, "ExceptionLog.log"), true);
-                    _writer.WriteLine(String.Format("[{0}] {1}", sNow, str));
-                    _writer.WriteLine();
-                    _writer.Flush();
-                    _writer.Close();
+                    var writer = new StreamWriter(Path.Combine(_rootPath, "ExceptionLog.log"), true);
+                    writer.WriteLine(String.Format("[{0}] {1}", sNow, str));
+                    writer.WriteLine();
+                    writer.Flush();
+                    writer.Close();
                 }
             }
             catch (Exception)

@@ -68,7 +68,7 @@ namespace TalnoRix
         /// <summary>
         /// True when no item is checked, and also for an empty list.
         /// </summary>
-        public static bool IsNontSelect(List<UninstallProduct> listdata)
+        public static bool IsNoneSelect(List<UninstallProduct> listdata)
         {
             int idx = listdata.FindIndex(p => p.BIsCheck);
 

@@ -21,7 +21,7 @@ namespace TalnoRix
 
         public List<UninstallProduct> AllUninstallProducts { get; set; } = new List<UninstallProduct>();
         int _uninstallProductId = -1;
-        private UninstallProduct _buildMasterCP;
+        private UninstallProduct _buildMasterProduct;
 
         public UninstallWindow()
         {
@@ -81,14 +81,14 @@ namespace TalnoRix
         /// </summary>
         void GetUninstallProductInfos()
         {           
-            // Keys are product ids, Item1 is the display name and Item2 the add-in path. Only
+            // Keys are product ids, Item1 is the display name and Item2 the add-in id. Only
             // products with at least one local version found from their add-in file get a row.
             foreach (var productInfo in HWInstallTool.ValidProductInfo)
             {
-                List<ClientVersionInfo> ltclientVs = new List<ClientVersionInfo>();
-                HWInstallTool.CheckLocalOldVersion_ByAddinFile(productInfo.Key, ltclientVs);
+                List<ClientVersionInfo> localVersions = new List<ClientVersionInfo>();
+                HWInstallTool.CheckLocalOldVersion_ByAddinFile(productInfo.Key, localVersions);
               
-                if (ltclientVs != null && ltclientVs.Count >= 1)
+                if (localVersions != null && localVersions.Count >= 1)
                 {
                     // -1 means the full list. Otherwise only the requested id is kept, build
                     // master included.
@@ -97,11 +97,11 @@ namespace TalnoRix
                         //卸载窗口
                         if (productInfo.Key != BuildMasterProductId)
                         {
-                            AllUninstallProducts.Add(new UninstallProduct(productInfo.Key, productInfo.Value.Item1, ltclientVs));
+                            AllUninstallProducts.Add(new UninstallProduct(productInfo.Key, productInfo.Value.Item1, localVersions));
                         }
                         else
                         {
-                            _buildMasterCP = new UninstallProduct(productInfo.Key, productInfo.Value.Item1, ltclientVs);
+                            _buildMasterProduct = new UninstallProduct(productInfo.Key, productInfo.Value.Item1, localVersions);
                         }
                     }
                     else
@@ -109,7 +109,7 @@ namespace TalnoRix
                         //某个菜单直接卸载
                         if (productInfo.Key == _uninstallProductId)
                         {
-                            AllUninstallProducts.Add(new UninstallProduct(productInfo.Key, productInfo.Value.Item1, ltclientVs));
+                            AllUninstallProducts.Add(new UninstallProduct(productInfo.Key, productInfo.Value.Item1, localVersions));
                         }
                     }
                 }
@@ -166,12 +166,12 @@ namespace TalnoRix
             }
 
             //删除本地addion文件
-            string strAddinPath = HWInstallTool.ValidProductInfo[iProductId].Item2;
-            if (!string.IsNullOrEmpty(strAddinPath))
+            string strAddinId = HWInstallTool.ValidProductInfo[iProductId].Item2;
+            if (!string.IsNullOrEmpty(strAddinId))
             {
                 try
                 {
-                    HWInstallTool.DeleteOldAddin(strAddinPath);
+                    HWInstallTool.DeleteOldAddin(strAddinId);
                 }
                 catch (Exception)
                 {
@@ -217,9 +217,9 @@ namespace TalnoRix
                 // empty.
                 if (UninstallProduct.IsAllSelect(AllUninstallProducts))
                 {
-                    if (_buildMasterCP != null)
+                    if (_buildMasterProduct != null)
                     {
-                        AllUninstallProducts.Add(_buildMasterCP);
+                        AllUninstallProducts.Add(_buildMasterProduct);
                     }
                 }
             }
@@ -242,7 +242,7 @@ namespace TalnoRix
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
             // OK is enabled once any row is checked. An empty list keeps it enabled.
-            if (AllUninstallProducts.Count > 0 && UninstallProduct.IsNontSelect(AllUninstallProducts))
+            if (AllUninstallProducts.Count > 0 && UninstallProduct.IsNoneSelect(AllUninstallProducts))
             {
                 Btn_OK.IsEnabled = false;
             }

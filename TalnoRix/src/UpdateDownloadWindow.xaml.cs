@@ -59,10 +59,10 @@ namespace TalnoRix
                 //更新主界面安装期间按钮的状态
                 this.downStatus.Text = "下载完成，正在安装";
 
-                bool bReuslt = await HWInstallTool.InstallVersionsAsync(InstallProgram._destPathDic, allInstallInfos, false, false);
+                bool bResult = await HWInstallTool.InstallVersionsAsync(InstallProgram._destPathDic, allInstallInfos, false, false);
 
                 // On failure DialogResult stays null, so Closing shows no cancel prompt.
-                if (!bReuslt)
+                if (!bResult)
                 {
                     MessageBox.Show("安装失败");
                     this.Close();
